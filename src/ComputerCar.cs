@@ -84,6 +84,7 @@ public class ComputerCar : MonoBehaviour {
 		ShiftGears();
 		
 		applyBrakes = false;
+		speedMultiplier = 1;
 		
 		// Within these waypoint indices torque is scaled to 0.6, and the car brakes while its
 		// speed is above 70.
@@ -137,12 +138,12 @@ public class ComputerCar : MonoBehaviour {
 		Transform curPoint = waypoints[currentWaypoint];
 		Transform prevPoint = waypoints[prevWaypoint];
 		
-		transform.LookAt(curPoint);
 		Vector3 pos = transform.position;
 		pos.x = prevPoint.position.x;
 		pos.y = prevPoint.position.y + 1;
 		pos.z = prevPoint.position.z;
 		transform.position = pos;
+		transform.LookAt(curPoint);
 	}
 	
 	/// <summary>

@@ -151,7 +151,7 @@ public partial class PlayerCar : MonoBehaviour {
 			}
 
 			// The text fades over the last 2 seconds. With 1 second left, alpha is 0.5.
-			if (gameOverT <= 2){
+			else if (gameOverT <= 2){
 				float alphaVal = gameOverT / 2;
 				Color col = goText.color;
 				col.a = alphaVal;
