@@ -182,9 +182,11 @@ public class Race {
 		for (int frame = 1; frame < 100000 && !Application.quitRequested; frame++){
 			race.Frame();
 			// The play button is let go once it has started the countdown.
-			GUI.pointer = null;
-			if (android)
-				race.Press(race.playerCar.gasTexture);
+			if (frame == 1){
+				GUI.pointer = null;
+				if (android)
+					race.Press(race.playerCar.gasTexture);
+			}
 			Color light = ((Renderer)race.lights.GetComponentsInChildren(typeof(Renderer))[0]).material.color;
 			string[] now = {
 				"lights " + (light.Equals(Color.green) ? "green" : light.Equals(Color.yellow) ? "yellow" : "red"),
