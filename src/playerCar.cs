@@ -75,7 +75,7 @@ public partial class PlayerCar : MonoBehaviour {
 	
 		checkpoints = new List<Transform>();
 		
-		// add all checkpoints to waypoints array except the parent. 
+		// add all checkpoints to checkpoints list except the parent. 
 		foreach (Transform checkpoint in allCheckpoints){
 			if (checkpoint != checkpointContainer.transform){
 				checkpoints.Add(checkpoint);
@@ -92,14 +92,14 @@ public partial class PlayerCar : MonoBehaviour {
 		if (prevCheckpoint == -1)
 			prevCheckpoint = 8;
 		
-		Transform curPoint = checkpoints[prevCheckpoint];
+		Transform prevPoint = checkpoints[prevCheckpoint];
 		
 		Vector3 pos = transform.position;
-		pos.x = curPoint.position.x;
-		pos.y = curPoint.position.y - 10;
-		pos.z = curPoint.position.z;
+		pos.x = prevPoint.position.x;
+		pos.y = prevPoint.position.y - 10;
+		pos.z = prevPoint.position.z;
 		transform.position = pos;
-		transform.rotation = curPoint.rotation;
+		transform.rotation = prevPoint.rotation;
 	}
 	
 	/// <summary>
