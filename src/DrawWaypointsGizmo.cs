@@ -4,9 +4,9 @@ public class DrawWaypointsGizmo : MonoBehaviour {
 	
 	 void OnDrawGizmos(){
      // This includes the object's own transform. Each sphere has a radius of 5.
-     Component[] t = this.gameObject.GetComponentsInChildren(typeof(Transform));
-     foreach(Transform ua in t){
-         Gizmos.DrawSphere(ua.position, 5.0f);
+     Component[] waypoints = this.gameObject.GetComponentsInChildren(typeof(Transform));
+     foreach(Transform waypoint in waypoints){
+         Gizmos.DrawSphere(waypoint.position, 5.0f);
      }
  }
 }
