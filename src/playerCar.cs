@@ -106,11 +106,11 @@ public partial class PlayerCar : MonoBehaviour {
 	/// Each call advances lightColor, so each countdown stage fires only once. All renderers under
 	/// Start/Lights are recoloured.
 	/// </summary>
-	public void setLightColor(object col){
+	public void setLightColor(Color col){
 		lightColor++;
-        Component[] t = GameObject.Find("Start/Lights").GetComponentsInChildren(typeof(Renderer));
-        foreach(Renderer ua in t){
-            ua.material.color = (Color)col;
+        Component[] lights = GameObject.Find("Start/Lights").GetComponentsInChildren(typeof(Renderer));
+        foreach(Renderer lightRenderer in lights){
+            lightRenderer.material.color = col;
         }
 		
 	}
@@ -194,8 +194,7 @@ public partial class PlayerCar : MonoBehaviour {
 			
 			float handling = 1;
 
-			Vector3 vel = rigidbody.velocity;
-			Vector3 relVelocity = transform.InverseTransformDirection(vel);
+			Vector3 relVelocity = transform.InverseTransformDirection(rigidbody.velocity);
 	
 			// When reversing, steering is 1.6 times stronger.
 			if (relVelocity.z <0)
