@@ -4,9 +4,9 @@ public class CheckpointEvent : MonoBehaviour{
 	public int order = 0;
 	
 	void OnTriggerEnter(Collider trigger){
-		ComputerCar computerScript = ((ComputerCar)GameObject.Find("computerCar").GetComponent(typeof(ComputerCar)));
+		ComputerCar computerScript = (ComputerCar)GameObject.Find("computerCar").GetComponent(typeof(ComputerCar));
 		if (trigger.tag == "Player"){
-			PlayerCar playerScript = ((PlayerCar)GameObject.Find("playerCar").GetComponent(typeof(PlayerCar)));
+			PlayerCar playerScript = (PlayerCar)GameObject.Find("playerCar").GetComponent(typeof(PlayerCar));
 			// Only the checkpoint the car expects next counts, so crossing a checkpoint out of
 			// order or twice does nothing.
 			if (playerScript.currentCheckpoint == order){

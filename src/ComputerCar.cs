@@ -68,7 +68,7 @@ public class ComputerCar : MonoBehaviour {
 	}
 	
 	void  Update (){
-		PlayerCar playerScript = ((PlayerCar)player.GetComponent(typeof(PlayerCar)));
+		PlayerCar playerScript = (PlayerCar)player.GetComponent(typeof(PlayerCar));
 		// Does nothing until the player's start countdown sets play.
 		if (!playerScript.play)
 			return;
